@@ -3,7 +3,6 @@ using CommLibrary;
 using System.Runtime.InteropServices;
 using Lib.Controls;
 using System.Diagnostics;
-using MahApps.Metro.Controls;
 using System.Timers;
 
 namespace D500._4
@@ -714,7 +713,7 @@ namespace D500._4
         /// <param name="MSG"></param>
         /// <param name="hCMD"></param>
         /// <param name="lCMD"></param>
-        public static void sendMsgWithoutData(string strClass, int MSG, int hCMD, int lCMD)
+        public static void sendMsgWithoutData(string strClass, int MSG, int hCMD, int lCMD = 0)
         {
             IntPtr winPtr = MessageHelper.FindWindow(strClass, null);
             if (winPtr == IntPtr.Zero)

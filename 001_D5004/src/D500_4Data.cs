@@ -17,6 +17,16 @@ namespace D500._4
     public class D500_4Data
     {
         public string CDeviceIP { get; set; }
+
+        /// <summary>
+        /// Recall type byte of sendCMD_recall: 1 default setting, 2 factory setting (3 is a user
+        /// slot).
+        /// </summary>
+        public enum presetFlag
+        {
+            DefaultSetting = 1,
+            FactorySetting = 2
+        }
         public int presetLength = 310;
         const int CHANELNUM = 4;
         public CHEdit[] m_ChanelEdit = new CHEdit[CHANELNUM];
@@ -1171,6 +1181,41 @@ namespace D500._4
         public void sendCMD_GetPresetName()
         {
             CMDSender.sendCMD_GetPresetWithName(cilent(), devProvision);
+        }
+
+        /// <summary>
+        /// Reads one whole reply frame into the model through the iRead_* of its command (data at
+        /// byte 11) and returns the command; other commands change nothing.
+        /// </summary>
+        public int iRead_frame(byte[] frame)
+        {
+            int cmd = frame[9] << 8 | frame[10];
+            List<byte> data = new List<byte>(frame);
+            const int location = 11;
+            int type, chindex;
+            switch (cmd)
+            {
+                case 1: iRead_input_select(data, location, out type); break;
+                case 2: iRead_gain(data, location, out type, out chindex); break;
+                case 3: iRead_mute(data, location); break;
+                case 4: iRead_delay(data, location); break;
+                case 5: iRead_invert(data, location); break;
+                case 6: iRead_eq(data, location); break;
+                case 7: iRead_eqBypass(data, location); break;
+                case 8: iRead_hlp(data, location); break;
+                case 9: iRead_limiter(data, location); break;
+                case 11: iRead_meter(data, location); break;
+                case 13: iRead_PriorityGain(data, location); break;
+                case 14: iRead_ack(data); break;
+                case 15: iRead_recall(frame, false); break;
+                case 17:
+                case 18: iRead_getDVName(data, location, out type); break;
+                case 20: iRead_preset(data, location); break;
+                case 21: iRead_Allpreset(data, location); break;
+                case 22: iRead_Chine_OR_Siren(data, location); break;
+                case 0x17: iRead_Priority(data, location); break;
+            }
+            return cmd;
         }
 
 

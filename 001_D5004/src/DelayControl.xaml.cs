@@ -4,6 +4,7 @@ using System.Windows.Controls;
 
 using D500._4;
 using CS;
+using Lib.Controls;
 namespace D500._4
 {
     /// <summary>

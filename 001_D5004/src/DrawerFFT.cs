@@ -1,6 +1,6 @@
 using Lib.Controls;
 using CS;
-using D500_4Data;
+using static D500._4.D500_4Data;
 using FFT;
 using System;
 using System.Linq;

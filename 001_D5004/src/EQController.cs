@@ -115,7 +115,7 @@ namespace D500._4
 
         /// <summary>
         /// This only changes the model and raises no event; the caller must call refreshControl to
-        /// show the values. CFinal.inital_freq_ary needs at least 10 entries.
+        /// show the values. Final.inital_freq_ary needs at least 10 entries.
         /// </summary>
         public void setEQFlat()
         {
@@ -124,7 +124,7 @@ namespace D500._4
             {
                 m_eqEdit[i].eq_byPass = 0;
                 m_eqEdit[i].eq_Filterindex = 0;
-                m_eqEdit[i].eq_freqindex = CFinal.inital_freq_ary[i];
+                m_eqEdit[i].eq_freqindex = Final.inital_freq_ary[i];
                 m_eqEdit[i].eq_gainindex = 36;
                 m_eqEdit[i].eq_qfactorindex = 35;
 
@@ -207,9 +207,9 @@ namespace D500._4
             // The entries must exist before setEQFlat writes to them.
             setEQFlat();
 
-            cbxeqType8.ItemsSource = CFinal.strHL_FILTER;
+            cbxeqType8.ItemsSource = Final.strHL_FILTER;
             cbxeqType8.setSelectindex(0);
-            cbxeqType9.ItemsSource = CFinal.strHL_FILTER;
+            cbxeqType9.ItemsSource = Final.strHL_FILTER;
             cbxeqType9.setSelectindex(0);
 
             // The crossover controls are outside eqGrid, so this walk does not reach them and they

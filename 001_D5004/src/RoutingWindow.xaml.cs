@@ -190,12 +190,12 @@ namespace D500._4
         /// display waits for the device; when offline, the spinner is redrawn from the stored value
         /// at once.
         /// </summary>
-        private void gainSpinnerChanged(object sender, int cvalue, Commom.EQFragType etype, int itg, EventArgs e)
+        private void gainSpinnerChanged(object sender, int cvalue, EQFragType etype, int itg, EventArgs e)
         {
             SpinnerControl spc = sender as SpinnerControl;
             D500_4Data.d500_4Data.CHInPutGain[itg] = cvalue;
             if (MainWindow.gCilent().isConnected())
-                D500_4Data.d500_4Data.sendCMD_gain(itg, Commom.InOutType.In);
+                D500_4Data.d500_4Data.sendCMD_gain(itg, InOutType.In);
             else
                 updateGain(itg);
             Debug.WriteLine($"CHInPutGain{itg}:{cvalue}");

@@ -285,6 +285,7 @@ namespace D500._4
                     // The first argument 3 is fixed here, and the second is the selected slot,
                     // starting from 0.
                     D500_4Data.d500_4Data.sendCMD_recall(3, PresetId);
+                    saveloadMessagebox.ShowMessageWithTime(LocalizationManager.ResourceManager.GetString("Recall"), 3);
                 }
             }
         }

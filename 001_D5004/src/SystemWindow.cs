@@ -9,7 +9,7 @@ using System.Windows.Input;
 using System.Diagnostics;
 using System.Threading;
 using Lib.Controls;
-using D500_4Data;
+using static D500._4.D500_4Data;
 using System.Net.Sockets;
 using CommLibrary;
 using System.Threading.Tasks;
@@ -317,7 +317,7 @@ namespace D500._4
             {
                 if (MainWindow.gCilent().isConnected())
                 {
-                    d500_4Data.sendCMD_recall((int)d500_4Data.presetFlag.DefaultSetting, 0);
+                    d500_4Data.sendCMD_recall((int)D500_4Data.presetFlag.DefaultSetting, 0);
                 }
                 else
                 {
@@ -397,7 +397,7 @@ namespace D500._4
                     // countdown.
                     ResetFactory.IsEnabled = false;
                     isResetFactory = true;
-                    d500_4Data.sendCMD_recall((int)d500_4Data.presetFlag.FactorySetting, 0);
+                    d500_4Data.sendCMD_recall((int)D500_4Data.presetFlag.FactorySetting, 0);
                      
                     Test();
                 }
@@ -422,6 +422,12 @@ namespace D500._4
             {
                 string chosedLang = ((ComboBoxItem)languageCombobox.Items[languageCombobox.SelectedIndex]).Tag.ToString();
                 LocalizationManager.UICulture = new CultureInfo(chosedLang);
+                // MainWindow restores the saved language at the next start.
+                try
+                {
+                    new RegistData.RegistDataTool().WTRegedit("language", chosedLang);
+                }
+                catch (Exception) { }
                 // The gain text is set in code rather than bound, so the "Mute" label would not
                 // follow the new culture on its own.
                 updatePriorityGain();

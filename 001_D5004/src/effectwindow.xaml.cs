@@ -1,8 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using D500_4Data;
-using MahApps.Metro.Controls;
+using static D500._4.D500_4Data;
 using CS;
 
 namespace D500._4
