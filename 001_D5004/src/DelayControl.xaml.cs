@@ -148,7 +148,7 @@ namespace D500._4
                 array[2] = (int)(((value * 100) % 1000 % 100) / 10);
                 array[3] = (int)(((value * 100) % 1000 % 100) % 10);
             }
-            else if (value > 100 && value < 200)
+            else if (value > 100 && value < 1000)
             {
                 a = 3;
                 array[0] = (int)((value * 10) / 1000);

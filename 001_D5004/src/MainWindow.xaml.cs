@@ -229,12 +229,17 @@ namespace D500._4
                     else
                         refreshChannel();
                     break;
+                case 6:
+                case 8:
+                    refreshChannel();
+                    // eq_index is left on the band the reply changed.
+                    if (frame[11] == currentchindex)
+                        drawer.drawOneEQ(currentchindex, d500_4Data.eq_index);
+                    break;
                 case 3:
                 case 4:
                 case 5:
-                case 6:
                 case 7:
-                case 8:
                 case 9:
                 case 22:
                     refreshChannel();
@@ -409,6 +414,8 @@ namespace D500._4
             }
             if (!connected || eqindex == 10)
                 refreshChannel();
+            if (!connected && eqindex < 10)
+                drawer.drawOneEQ(ch, eqindex);
         }
 
         private void delayCtl_onDelayControlValueChangedEvent(object sender)

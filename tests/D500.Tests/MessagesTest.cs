@@ -27,6 +27,28 @@ namespace D500.Tests
             D500._4.CMDSender.sendMsgWithoutData("NoSuchClass", 1281, 15);
         }
 
+        /// <summary>
+        /// How MainWindow hands a received frame to its UI thread: the bytes arrive whole.
+        /// </summary>
+        [Fact]
+        public void FrameReachesItsReceiver()
+        {
+            MessageReceiver r = new MessageReceiver("MessagesTestFrames", "test");
+            byte[] got = null;
+            int cmd = 0;
+            r.WndProc += (s, e) =>
+            {
+                COPYDATASTRUCT cds = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, typeof(COPYDATASTRUCT));
+                got = new byte[cds.dLength];
+                Marshal.Copy(cds.hData, got, 0, cds.dLength);
+                cmd = cds.preWph;
+            };
+            byte[] frame = Frames.Reply(11, 23, 1, 2, 3, 4);
+            D500._4.CMDSender.sendMsgWithData("MessagesTestFrames", 1280, frame, 11);
+            Assert.Equal(frame, got);
+            Assert.Equal(11, cmd);
+        }
+
         [Fact]
         public void ResourcesFollowTheLanguage()
         {
