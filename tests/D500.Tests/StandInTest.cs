@@ -104,8 +104,7 @@ namespace D500.Tests
         {
             sender.sendCMD_setDeviceName(UtilCover.stringToBytes(Final.set_str_lenth("Hall"), 10), 0);
             await(17);
-            D500_4Data fresh = new D500_4Data();
-            Assert.Equal("DA-241T", fresh.DeviceName);
+            reader.DeviceName = "";
             sender.sendCMD_getDeviceName(0);
             await(18);
             Assert.Equal("Hall", reader.DeviceName.TrimEnd());
@@ -117,6 +116,7 @@ namespace D500.Tests
             sender.setPresetName(2, Final.set_str_lenth("Show"));
             sender.sendCMD_submitPresetName(2);
             await(20);
+            reader.setPresetName(2, "");
             sender.sendCMD_GetPresetName();
             await(21);
             Assert.Equal("03. Show", Final.StringRemoveLine(reader.nameOfPresetIndex(2)).TrimEnd());
