@@ -14,8 +14,8 @@ namespace CommLibrary
 
     public class LCommand
     {
-        public const int DataBegin = 11;
-        public const int ChunkLength = 1024;
+        private const int DataBegin = 11;
+        private const int ChunkLength = 1024;
         public int ID_Machine;
         public int Device_ID;
         private readonly int length;
@@ -85,7 +85,7 @@ namespace CommLibrary
             return frame;
         }
 
-        public static byte checksum(byte[] frame)
+        private static byte checksum(byte[] frame)
         {
             byte c = 0;
             for (int i = 0; i < frame.Length; i++)

@@ -20,15 +20,14 @@ namespace CommLibrary
     public class MessageEventArgs : EventArgs
     {
         public int Message;
-        public IntPtr wParam;
         public IntPtr lParam;
     }
 
     public class MessageReceiver
     {
         public event EventHandler<MessageEventArgs> WndProc;
-        public readonly string ClassName;
-        public readonly string Title;
+        internal readonly string ClassName;
+        internal readonly string Title;
         private readonly SynchronizationContext context;
         private readonly int threadId;
 
@@ -84,7 +83,7 @@ namespace CommLibrary
             try
             {
                 Marshal.StructureToPtr(lParam, ptr, false);
-                r.deliver(new MessageEventArgs { Message = msg, wParam = wParam, lParam = ptr });
+                r.deliver(new MessageEventArgs { Message = msg, lParam = ptr });
             }
             finally
             {

@@ -98,7 +98,6 @@ namespace Lib.Controls
 
     public class SelectionChangingEventArgs : EventArgs
     {
-        public int NewIndex;
     }
 
     public delegate void SelectionChangingEventHandler(object sender, SelectionChangingEventArgs e);
@@ -124,7 +123,7 @@ namespace Lib.Controls
         {
             base.OnSelectionChanged(e);
             if (!byCode && IsLoaded)
-                SelectionChanging?.Invoke(this, new SelectionChangingEventArgs { NewIndex = SelectedIndex });
+                SelectionChanging?.Invoke(this, new SelectionChangingEventArgs());
         }
     }
 

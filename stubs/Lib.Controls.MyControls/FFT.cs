@@ -31,7 +31,7 @@ namespace FFT
         public const double SampleRate = 48000;
         private readonly int eqCount;
         private readonly EQParam[] bands;
-        public readonly double[] Frequencies;
+        private readonly double[] Frequencies;
 
         public XChannelFFTDataGenerator(int eqCount, double[] freqTable, double[] gainTable, int points)
         {
@@ -87,7 +87,7 @@ namespace FFT
             drawer.setCurves(Frequencies, sums, each, freqs);
         }
 
-        public double[] bandResponse(EQParam p, int slot)
+        private double[] bandResponse(EQParam p, int slot)
         {
             double[] r = new double[Frequencies.Length];
             if (p == null || p.ByPass != 0 || p.TypeFilter == 0) return r;
