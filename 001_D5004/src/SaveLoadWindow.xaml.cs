@@ -34,6 +34,7 @@ namespace D500._4
             // always have a valid preset slot.
             pLstBox.SelectedIndex = 0;
             Panel.SetZIndex(saveloadMessagebox, 99);
+            saveloadMessagebox.Visibility = Visibility.Hidden;
         }
 
         /// <summary>

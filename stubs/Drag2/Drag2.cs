@@ -75,6 +75,8 @@ namespace Drag2
             canvasx.PreviewMouseMove += canvas_Move;
             canvasx.PreviewMouseLeftButtonUp += canvas_Up;
             PreviewKeyDown += UserControl_PreviewKeyDown_1;
+            // Lines drawn before the blocks were laid out are placed again on their connectors.
+            canvasx.LayoutUpdated += (s, e) => links.ForEach(place);
         }
 
         public void setEvent2(ReadControlDelegate read)
@@ -157,7 +159,7 @@ namespace Drag2
         {
             Control b = blocks[index];
             FrameworkElement r = b.FindName("com" + com.ToString("00")) as FrameworkElement;
-            if (r == null || !r.IsLoaded)
+            if (r == null || !canvasx.IsAncestorOf(r))
                 return new Point(Canvas.GetLeft(b) + b.ActualWidth / 2, Canvas.GetTop(b) + b.ActualHeight / 2);
             return r.TranslatePoint(new Point(r.ActualWidth / 2, r.ActualHeight / 2), canvasx);
         }
