@@ -75,7 +75,8 @@ namespace Drag2
             canvasx.PreviewMouseMove += canvas_Move;
             canvasx.PreviewMouseLeftButtonUp += canvas_Up;
             PreviewKeyDown += UserControl_PreviewKeyDown_1;
-            // Lines drawn before the blocks were laid out are placed again on their connectors.
+            // After each layout pass the lines follow their connectors: those drawn before the blocks were
+            // laid out, and those of a dragged block.
             canvasx.LayoutUpdated += (s, e) => links.ForEach(place);
         }
 
@@ -222,9 +223,6 @@ namespace Drag2
                 double left = p.X - grab.X, top = p.Y - grab.Y;
                 Canvas.SetLeft(blocks[moving], left);
                 Canvas.SetTop(blocks[moving], top);
-                blocks[moving].UpdateLayout();
-                foreach (Link l in links)
-                    if (l.start == moving || l.end == moving) place(l);
                 ControlMove?.Invoke(left, top, moving);
             }
         }
