@@ -432,26 +432,17 @@ namespace D500._4
         }
 
 
+        /// <summary>
+        /// Empties preset slot chindex: the name is blanked here and the device is sent the slot
+        /// offset by 16, as SaveLoadWindow's delete does.
+        /// </summary>
         public void sendCMD_deletePreset(int chindex, InOutType io)
         {
             if (isReady)
             {
-                //发送0x17 输入增益
-                byte[] chindexs = new byte[2];
-                if (io == InOutType.In)
-                {
-                    chindexs[0] = (byte)chindex;
-                    chindexs[1] = (byte)CHInPutGain[chindex];
-                }
-                else
-                {
-                    chindexs[0] = (byte)(chindex + 10);
-                    chindexs[1] = (byte)CHOutPutGain[chindex];
-                }
-
-                CMDSender.sendCMD_GAIN(chindexs, cilent(), devProvision);
+                setPresetName(chindex, Final.Empty_Presets);
+                sendCMD_submitPresetName(chindex + 16);
                 isReady = false;
-                Debug.WriteLine("type:" + chindexs[0] / 10);
             }
         }
 

@@ -128,6 +128,18 @@ namespace D500.Tests
             sender.sendCMD_GetPresetName();
             await(21);
             Assert.Equal("03. Empty", Final.StringRemoveLine(reader.nameOfPresetIndex(2)));
+
+            // sendCMD_deletePreset empties the slot on the device and in the model.
+            sender.setPresetName(4, Final.set_str_lenth("Night"));
+            sender.sendCMD_submitPresetName(4);
+            await(20);
+            sender.isReady = true;
+            sender.sendCMD_deletePreset(4, InOutType.In);
+            await(20);
+            sender.sendCMD_GetPresetName();
+            await(21);
+            Assert.Equal("05. Empty", Final.StringRemoveLine(reader.nameOfPresetIndex(4)));
+            Assert.Equal("05. Empty", Final.StringRemoveLine(sender.nameOfPresetIndex(4)));
         }
 
         [Fact]
