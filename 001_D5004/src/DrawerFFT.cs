@@ -40,7 +40,10 @@ namespace D500._4
             if (!fftControl.isSupportMutiLine)
             {
                 byte bypass = d500_4Data.m_ChanelEdit[chindex].m_eqEdit[eindex].eq_byPass;
-                if (bypass == 0)
+                // A whole-channel bypass draws the band flat, as drawEQ(chindex) does.
+                if (d500_4Data.m_ChanelEdit[chindex].eqAll_bypas != 0)
+                    chanlDataGenerator.setEQParam(d500_4Data.paramOfFlatEQ_bypass(eindex, chindex), eindex, fftControl);
+                else if (bypass == 0)
                     chanlDataGenerator.setEQParam(d500_4Data.paramOfEQ(eindex, chindex), eindex, fftControl);
                 else
                     chanlDataGenerator.setEQParam(d500_4Data.paramOfFlatEQ(eindex, chindex), eindex, fftControl);
