@@ -340,7 +340,10 @@ namespace D500._4
             {
                 if (c.GetType() == typeof(SpinnerControl))
                 {
-                    ((UIElement)c).IsEnabled = (bool)(sts);
+                    // The Q spinner of a shelf band (filter 1 or 2) stays locked, as
+                    // updateGUI_withEqindex left it.
+                    SpinnerControl spn = (SpinnerControl)c;
+                    ((UIElement)c).IsEnabled = (bool)(sts) && !(spn.fragType == EQFragType.EQ_QV && (m_eqEdit[spn.iTag].eq_Filterindex == 1 || m_eqEdit[spn.iTag].eq_Filterindex == 2));
                 }
                 if (c.GetType() == typeof(CheckBox))
                 {
