@@ -15,6 +15,7 @@ namespace D500._4.RegistData
             RegistryKey RKa = RKSoftware.OpenSubKey("DA241T", true);
             if (RKa == null)
             {
+                RKSoftware.Close();
                 return null;
             }
             else
@@ -22,11 +23,16 @@ namespace D500._4.RegistData
                 RegistryKey RKc = RKa.OpenSubKey("language", true);
                 if (RKc == null)
                 {
+                    RKa.Close();
+                    RKSoftware.Close();
                     return null;
                 }
                 else
                 {
                     object value = RKc.GetValue(name);
+                    RKc.Close();
+                    RKa.Close();
+                    RKSoftware.Close();
                     return value == null ? null : value.ToString();
                 }
             }
@@ -40,6 +46,9 @@ namespace D500._4.RegistData
             RegistryKey RKa = RKSoftware.CreateSubKey("DA241T");
             RegistryKey RKc = RKa.CreateSubKey("language");
             RKc.SetValue(name, tovalue);
+            RKc.Close();
+            RKa.Close();
+            RKSoftware.Close();
         }
     }
 }
