@@ -10,8 +10,8 @@ namespace MatrixUpdate
     public partial class DSPReadForm : Window
     {
         /// <summary>
-        /// Static, so every instance of this form shares one receiver, and each constructor call
-        /// adds another handler to it.
+        /// Static, so every instance of this form shares one receiver; each form adds its handler
+        /// when built and removes it when closing.
         /// </summary>
         private static MessageReceiver m_MsgRecver = new MessageReceiver(FinalConst.DspReadFormClass, "ReadDsp from Device Form");
         private Microsoft.Win32.SaveFileDialog saveDlg = new Microsoft.Win32.SaveFileDialog();
@@ -20,8 +20,7 @@ namespace MatrixUpdate
             InitializeComponent();
             XCoreData.shareData();
            
-            // A handler is added each time the form is built and is never removed, so reopening
-            // the form runs the handler once per opened instance.
+            // Removed again in Window_Closing, so only the open form handles the messages.
             m_MsgRecver.WndProc += new System.EventHandler<CommLibrary.MessageEventArgs>(WindowMsg_recevierWndProc);
         }
         void WindowMsg_recevierWndProc(object sender, CommLibrary.MessageEventArgs e)
@@ -71,10 +70,9 @@ namespace MatrixUpdate
                 string fileName = saveDlg.FileName;
                 IOBinaryOperation.writeBinaryToFile(fileName, XCoreData.m_dspRead);
             }
-            // The read button is re-enabled only when the user answers Yes; answering No leaves it
-            // disabled.
-            readDSPBtn.IsEnabled = true;
         }
+            // The read button is enabled again whatever the answer, so another read can start.
+            readDSPBtn.IsEnabled = true;
         }
 
     public void updateDeviceInfo(CommLibrary.CDeviceInfo dev)
@@ -142,6 +140,7 @@ namespace MatrixUpdate
 
     private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
     {
+        m_MsgRecver.WndProc -= WindowMsg_recevierWndProc;
         // Setting DialogResult is valid only when the form was opened with ShowDialog; otherwise
         // it throws.
         DialogResult = true;
