@@ -966,12 +966,12 @@ namespace D500._4
 
             for (int i = 0; i < 6; i++)
             {
-                int temple = data[index++];
+                int outputBits = data[index++];
                 for (int j = 0; j < 6; j++)
                 {
                     // Routing bytes are read as one byte per input with one bit per output, the
                     // inverse of the packing in getPackageOfPreset.
-                    InPutIndex[j, i] = (temple & (1 << j)) >> j;
+                    InPutIndex[j, i] = (outputBits & (1 << j)) >> j;
                     Debug.WriteLine(String.Format("InPutIndex[{0}, {1}]:{2}", i, j, InPutIndex[i, j]));
                 }
             }

@@ -73,27 +73,27 @@ namespace D500._4
                                 case "InPutModule":
                                     TypeControl = "InPutModule";
                                     MaxCom = 6;
-                                    var cao11 = ctl as InPutModule;
+                                    var inModule = ctl as InPutModule;
                                     ControlType = 1;
-                                    comType = cao11.comType;
-                                    Id = (int)cao11.Tag;
+                                    comType = inModule.comType;
+                                    Id = (int)inModule.Tag;
                                     break;
                                 case "OutPutModule":
                                     TypeControl = "OutPutModule";
                                     MaxCom = 6;
-                                    var cao = ctl as OutPutModule;
+                                    var outModule = ctl as OutPutModule;
                                     ControlType = 0;
-                                    comType = cao.comType;
-                                    Id = (int)cao.Tag;
+                                    comType = outModule.comType;
+                                    Id = (int)outModule.Tag;
 
                                     break;
                                 default:
                                     TypeControl = "OutPutModule";
                                     MaxCom = 6;
-                                    var cao2 = ctl as OutPutModule;
+                                    var otherModule = ctl as OutPutModule;
                                     ControlType = 0;
-                                    comType = cao2.comType;
-                                    Id = (int)cao2.Tag;
+                                    comType = otherModule.comType;
+                                    Id = (int)otherModule.Tag;
                                     break;
 
                             }

@@ -23,7 +23,7 @@ namespace D500._4
     public partial class SystemWindow : Window
     {
         /// <summary>
-        /// Set while a connected factory reset is running and cleared by Test1 about three seconds
+        /// Set while a connected factory reset runs; resetFactoryWait clears it about three seconds
         /// after the recall is sent.
         /// </summary>
         public static bool isResetFactory = false;
@@ -54,7 +54,7 @@ namespace D500._4
                             {
                                 TextBox tb = (childitem as TextBox);
 
-                                tb.KeyDown += KeyDown;
+                                tb.KeyDown += textBox_KeyDown;
 
                                 tb.TextChanged += textBox_TextChanged;
                             }
@@ -197,7 +197,7 @@ namespace D500._4
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void textBox_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
 
             TextBox tbx = sender as TextBox;
@@ -266,17 +266,17 @@ namespace D500._4
             Out5.Text = Final.StringRemoveLine(d500_4Data.output_str_Name[4]).TrimEnd();
             Out6.Text = Final.StringRemoveLine(d500_4Data.output_str_Name[5]).TrimEnd();
 
-            deceive_name.Text = Final.StringRemoveLine(d500_4Data.DeviceName).TrimEnd();
+            device_name.Text = Final.StringRemoveLine(d500_4Data.DeviceName).TrimEnd();
 
         }
 
         public void updateOneName(int type)
         {
-            // The same Tag mapping as KeyDown: below 1 is the device, 1–6 are In1–In6, and 7–12
+            // The Tag mapping of textBox_KeyDown: below 1 is the device, 1–6 are In1–In6, and 7–12
             // are Out1–Out6.
             if (type < 1)
             {
-                deceive_name.Text = Final.StringRemoveLine(d500_4Data.DeviceName).TrimEnd();
+                device_name.Text = Final.StringRemoveLine(d500_4Data.DeviceName).TrimEnd();
             }
             else if (type < 7)
             {
@@ -329,19 +329,19 @@ namespace D500._4
             }
         }
         /// <summary>
-        /// Test1 is not awaited, so the click returns at once and the work runs on a pool thread.
+        /// resetFactoryWait is not awaited: the click returns at once, the work runs on a pool thread.
         /// </summary>
-        async void Test()
+        async void startResetFactoryWait()
         {
 
-            Test1();
+            resetFactoryWait();
 
         }
         /// <summary>
         /// wait
         /// </summary>
         /// <returns></returns>
-        Task Test1()
+        Task resetFactoryWait()
         {
             // Runs off the UI thread, so every control change goes through the Dispatcher.
             return Task.Run((Action)(() =>
@@ -359,13 +359,13 @@ namespace D500._4
 
                 d500_4Data.sendCMD_GetPresetName();
 
-                double timesss = 2;
+                double countdownFrom = 2;
                 // Three one-second steps label the button 2, 1, 0.
                 for (double i = 0; i < 3; i++)
                 {
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (ThreadStart)delegate()
                     {
-                        ResetFactory.Content = WPFLocalization.LocalizationManager.ResourceManager.GetString("ResetToFactorySetting") + string.Format(":{0}...", timesss - i);
+                        ResetFactory.Content = WPFLocalization.LocalizationManager.ResourceManager.GetString("ResetToFactorySetting") + string.Format(":{0}...", countdownFrom - i);
                     });
                     Thread.Sleep(1000);
                     MainWindow.check = true;
@@ -393,13 +393,13 @@ namespace D500._4
             {
                 if (MainWindow.gCilent().isConnected())
                 {
-                    // The button stays disabled and the flag stays set until Test1 finishes the
+                    // The button stays disabled and the flag set until resetFactoryWait finishes the
                     // countdown.
                     ResetFactory.IsEnabled = false;
                     isResetFactory = true;
                     d500_4Data.sendCMD_recall((int)D500_4Data.presetFlag.FactorySetting, 0);
                      
-                    Test();
+                    startResetFactoryWait();
                 }
                 else
                 {

@@ -87,9 +87,9 @@ namespace MatrixUpdate
         // The index is zero-based, hence +1: index 160 of 322 gives 161/322, which is 50%. The
         // result is truncated, not rounded.
         double per = (double)(index + 1) / (double)MaxIndex;
-        int ppp = (int)(per * 100);
+        int percent = (int)(per * 100);
 
-        rdspLb.Content = string.Format("{0}%", ppp);
+        rdspLb.Content = string.Format("{0}%", percent);
     }
 
 

@@ -27,14 +27,14 @@ namespace D500._4.Commom
             // Cleared so the countdown text is just the type and the remaining seconds.
             messageContent = "";
             this.Visibility = Visibility.Visible;
-            await Test1(times);
+            await typeCountdown(times);
         }
         public async void ShowMessage(string message, double times)
         {
             recallsuccess = false;
             this.messageContent = message;
             this.Visibility = Visibility.Visible;
-            await Test2(times);
+            await messageCountdown(times);
         }
         public void addToParent(System.Windows.Controls.UIElementCollection ui)
         {
@@ -44,19 +44,15 @@ namespace D500._4.Commom
         /// Runs on a pool thread, and every control update goes through the Dispatcher. A time of 3
         /// gives four one-second ticks before the result step.
         /// </summary>
-        Task Test1(double time)
+        Task typeCountdown(double time)
         {
             return Task.Run(() =>
             {
-                double allSeconds = 0;
-                double timesss = time;
-                allSeconds = 1 / timesss;
-
-                for (double i = 0; i < timesss + 1; i++)
+                for (double i = 0; i < time + 1; i++)
                 {
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Threading.ThreadStart(() =>
                     {
-                        message.Content = messageContent + string.Format("{0}:{1}...", typeContent, timesss - i);
+                        message.Content = messageContent + string.Format("{0}:{1}...", typeContent, time - i);
                     }));
                     System.Threading.Thread.Sleep(1000);
                     MainWindow.check = true;
@@ -89,16 +85,13 @@ namespace D500._4.Commom
 
             });
         }
-        Task Test2(double time)
+        Task messageCountdown(double time)
         {
             return Task.Run(() =>
             {
-                double allSeconds = 0;
-                double timesss = time;
-                allSeconds = 1 / timesss;
                 // Shows messageContent again on each tick, so a change made during the countdown
                 // appears within about a second.
-                for (double i = 0; i < timesss + 1; i++)
+                for (double i = 0; i < time + 1; i++)
                 {
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Threading.ThreadStart(() =>
                     {
