@@ -22,8 +22,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 2);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] ary_gain = new Byte[m_cmdLength];
-            ary_gain = mCMD.getPackage_withDataArray(mData);
+            Byte[] ary_gain = mCMD.getPackage_withDataArray(mData);
             // The checksum is the XOR of every byte except the one at Length-2, and it is stored
             // in that slot. For this 16-byte packet, bytes 0 to 13 and byte 15 are XORed and the
             // result goes into byte 14. The loop stops at Length-3 and the last byte is added
@@ -52,8 +51,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 3);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] bMute = new Byte[m_cmdLength];
-            bMute = mCMD.getPackage_withDataArray(mData);
+            Byte[] bMute = mCMD.getPackage_withDataArray(mData);
             // The five serial bytes go into positions Length-7 through Length-3, just before the
             // checksum slot. For a 21-byte packet that is bytes 14 to 18, with the checksum at 19
             // and the last byte at 20. This copy has to run before the XOR loop so that the
@@ -87,8 +85,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 20);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(prestDatas);
+            Byte[] data = mCMD.getPackage_withDataArray(prestDatas);
 
 
             byte check_byte = data[0];
@@ -116,8 +113,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 21);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] mGetCMD = new Byte[m_cmdLength];
-            mGetCMD = mCMD.getPackage_withoutDataArray();
+            Byte[] mGetCMD = mCMD.getPackage_withoutDataArray();
             byte check_byte = mGetCMD[0];
             for (int i = 1; i < m_cmdLength; i++)
             {
@@ -142,8 +138,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 4);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(mData);
+            Byte[] data = mCMD.getPackage_withDataArray(mData);
             Array.Copy(devp.pDevSNONumber, 0, data, data.Length - 7, 5);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength - 2; i++)
@@ -170,8 +165,7 @@ namespace D500._4
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
 
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(mData);
+            Byte[] data = mCMD.getPackage_withDataArray(mData);
             Array.Copy(devp.pDevSNONumber, 0, data, data.Length - 7, 5);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength; i++)
@@ -200,8 +194,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 6);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(meqData);
+            Byte[] data = mCMD.getPackage_withDataArray(meqData);
             Array.Copy(devp.pDevSNONumber, 0, data, data.Length - 7, 5);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength - 2; i++)
@@ -227,8 +220,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 7);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(meqData);
+            Byte[] data = mCMD.getPackage_withDataArray(meqData);
             Array.Copy(devp.pDevSNONumber, 0, data, data.Length - 7, 5);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength; i++)
@@ -254,8 +246,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 8);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(meqData);
+            Byte[] data = mCMD.getPackage_withDataArray(meqData);
             Array.Copy(devp.pDevSNONumber, 0, data, data.Length - 7, 5);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength - 2; i++)
@@ -282,8 +273,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 9);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(meqData);
+            Byte[] data = mCMD.getPackage_withDataArray(meqData);
             Array.Copy(devp.pDevSNONumber, 0, data, data.Length - 7, 5);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength; i++)
@@ -309,8 +299,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 10);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(meqData);
+            Byte[] data = mCMD.getPackage_withDataArray(meqData);
             Array.Copy(devp.pDevSNONumber, 0, data, data.Length - 7, 5);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength; i++)
@@ -336,8 +325,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 12);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(meqData);
+            Byte[] data = mCMD.getPackage_withDataArray(meqData);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength; i++)
             {
@@ -364,8 +352,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 1);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] inSelData = new Byte[m_cmdLength];
-            inSelData = mCMD.getPackage_withDataArray(meqData);
+            Byte[] inSelData = mCMD.getPackage_withDataArray(meqData);
             byte check_byte = inSelData[0];
             for (int i = 1; i < m_cmdLength - 2; i++)
             {
@@ -386,8 +373,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 12);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(meqData);
+            Byte[] data = mCMD.getPackage_withDataArray(meqData);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength; i++)
             {
@@ -413,8 +399,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLenth, 12);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            byte[] mcmd = new byte[m_cmdLenth];
-            mcmd = mCMD.getPackage_withDataArray(m_data);
+            byte[] mcmd = mCMD.getPackage_withDataArray(m_data);
             Array.Copy(devp.pDevSNONumber, 0, mcmd, mcmd.Length - 7, 5);
             byte check_byte = mcmd[0];
             for (int i = 1; i < m_cmdLenth; i++)
@@ -441,8 +426,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 13);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(mData);
+            Byte[] data = mCMD.getPackage_withDataArray(mData);
             Array.Copy(devp.pDevSNONumber, 0, data, data.Length - 7, 5);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength; i++)
@@ -468,8 +452,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLenth, 14);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLenth];
-            data = mCMD.getPackage_withoutDataArray();
+            Byte[] data = mCMD.getPackage_withoutDataArray();
             Array.Copy(devp.pDevSNONumber, 0, data, data.Length - 7, 5);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLenth - 2; i++)
@@ -495,8 +478,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 16);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(meqData);
+            Byte[] data = mCMD.getPackage_withDataArray(meqData);
             Array.Copy(devp.pDevSNONumber, 0, data, data.Length - 7, 5);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength; i++)
@@ -524,8 +506,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, cmd);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withoutDataArray();
+            Byte[] data = mCMD.getPackage_withoutDataArray();
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength - 2; i++)
             {
@@ -548,8 +529,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, cmd);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] meqData = new Byte[m_cmdLength];
-            meqData = mCMD.getPackage_withDataArray(data);
+            Byte[] meqData = mCMD.getPackage_withDataArray(data);
             byte check_byte = meqData[0];
             for (int i = 1; i < m_cmdLength - 2; i++)
             {
@@ -594,8 +574,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 17);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(meqData);
+            Byte[] data = mCMD.getPackage_withDataArray(meqData);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength; i++)
             {
@@ -620,8 +599,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 18);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] data = new Byte[m_cmdLength];
-            data = mCMD.getPackage_withDataArray(meqData);
+            Byte[] data = mCMD.getPackage_withDataArray(meqData);
             byte check_byte = data[0];
             for (int i = 1; i < m_cmdLength - 2; i++)
             {
@@ -647,8 +625,7 @@ namespace D500._4
             LCommand mCMD = new LCommand(m_cmdLength, 15);
             mCMD.ID_Machine = (int)devp.pMachineID;
             mCMD.Device_ID = (int)devp.pDeviceID;
-            Byte[] mGetCMD = new Byte[m_cmdLength];
-            mGetCMD = mCMD.getPackage_withDataArray(data);
+            Byte[] mGetCMD = mCMD.getPackage_withDataArray(data);
             byte check_byte = mGetCMD[0];
             for (int i = 1; i < m_cmdLength; i++)
             {

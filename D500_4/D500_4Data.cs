@@ -303,8 +303,8 @@ namespace D500._4
                 m_ChanelEdit[chindex].m_eqEdit[i].eq_byPass = 0;
                 m_ChanelEdit[chindex].m_eqEdit[i].eq_Filterindex = 0;
                 m_ChanelEdit[chindex].m_eqEdit[i].eq_freqindex = Final.inital_freq_ary[i];
-                m_ChanelEdit[chindex].m_eqEdit[i].eq_gainindex = (byte)36;
-                m_ChanelEdit[chindex].m_eqEdit[i].eq_qfactorindex = (byte)35;
+                m_ChanelEdit[chindex].m_eqEdit[i].eq_gainindex = 36;
+                m_ChanelEdit[chindex].m_eqEdit[i].eq_qfactorindex = 35;
             }
         }
 
@@ -352,15 +352,13 @@ namespace D500._4
             EQParam param = new EQParam();
             int freq = m_ChanelEdit[chindex].m_eqEdit[eindex].eq_freqindex;
             int gain = 36;                          //0.0 dB gain为0
-            byte bypase = m_ChanelEdit[chindex].m_eqEdit[eindex].eq_byPass;
             param.Freq = FFTConstaint.FreqTable[freq];
             param.Gain = FFTConstaint.EqGain[gain];
             param.ByPass = 1;
 
             int qvalue = m_ChanelEdit[chindex].m_eqEdit[eindex].eq_qfactorindex;
             int filter = m_ChanelEdit[chindex].m_eqEdit[eindex].eq_Filterindex;
-            int eqIndex = eindex;
-            switch (eqIndex)
+            switch (eindex)
             {
                 case 8:
                 case 9:
@@ -552,7 +550,7 @@ namespace D500._4
             eqByte[14] = (byte)(m_ChanelEdit[chindex].m_eqEdit[eqindex].eq_freqindex / 100);
             eqByte[15] = (byte)(m_ChanelEdit[chindex].m_eqEdit[eqindex].eq_freqindex % 100);
             eqByte[16] = m_ChanelEdit[chindex].m_eqEdit[eqindex].eq_qfactorindex;
-            eqByte[17] = (byte)m_ChanelEdit[chindex].m_eqEdit[eqindex].eq_gainindex;
+            eqByte[17] = m_ChanelEdit[chindex].m_eqEdit[eqindex].eq_gainindex;
             eqByte[18] = m_ChanelEdit[chindex].m_eqEdit[eqindex].eq_byPass;
             CMDSender.checkByte(ref eqByte);
             if (cilent() != null)
@@ -706,7 +704,7 @@ namespace D500._4
             {
                 byte[] byteData = new byte[2];
                 byteData[0] = (byte)chindex;
-                byteData[1] = (byte)1;
+                byteData[1] = 1;
                 CMDSender.sendCMD_EQ_FLAT(byteData, cilent(), devProvision);
                 isReady = false;
             }
@@ -836,7 +834,7 @@ namespace D500._4
 
         public void iRead_ack(List<byte> data)
         {
-            int count = (Int32)data[11] * 100 + (Int32)data[12];
+            int count = data[11] * 100 + data[12];
         }
 
 
@@ -914,8 +912,8 @@ namespace D500._4
                     data[index++] = (byte)(m_ChanelEdit[i].m_eqEdit[j].eq_Filterindex + 1);
                     data[index++] = (byte)(m_ChanelEdit[i].m_eqEdit[j].eq_freqindex / 100);
                     data[index++] = (byte)(m_ChanelEdit[i].m_eqEdit[j].eq_freqindex % 100);
-                    data[index++] = (byte)m_ChanelEdit[i].m_eqEdit[j].eq_qfactorindex;
-                    data[index++] = (byte)m_ChanelEdit[i].m_eqEdit[j].eq_gainindex;
+                    data[index++] = m_ChanelEdit[i].m_eqEdit[j].eq_qfactorindex;
+                    data[index++] = m_ChanelEdit[i].m_eqEdit[j].eq_gainindex;
                     data[index++] = m_ChanelEdit[i].m_eqEdit[j].eq_byPass;
                 }
             }

@@ -163,7 +163,7 @@ namespace D500._4
                     str += ".";
                 str += array[i];
             }
-            return str.ToString();
+            return str;
         }
 
         public string caculateDelayStr(int xdelay, byte flag)

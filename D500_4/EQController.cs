@@ -150,7 +150,7 @@ namespace D500._4
         public void updateGUI_withEqindex(int eindex)
         {
             CheckBox chk = (CheckBox)(this.FindName(String.Format("ckbypas{0}", eindex)));
-            if (chk != null) chk.IsChecked = (bool?)(m_eqEdit[eindex].eq_byPass > 0);
+            if (chk != null) chk.IsChecked = m_eqEdit[eindex].eq_byPass > 0;
 
             TComboBox cbx = (TComboBox)(this.FindName(String.Format("cbxeqType{0}", eindex)));
             if (cbx != null)
@@ -271,27 +271,26 @@ namespace D500._4
 
         void onSpinChangeHandle(object sender, int fvalue, EQFragType etpe, int itg, EventArgs e)
         {
-            Debug.WriteLine("current fvalue is :  {0}\t eqfratype :{1}\t iTag is {2}\t", (object)fvalue, (object)etpe, (object)itg);
-            int nITag = itg;
+            Debug.WriteLine("current fvalue is :  {0}\t eqfratype :{1}\t iTag is {2}\t", fvalue, etpe, itg);
             // OtherType is stored as gain. Q and gain are narrowed to byte, but frequency keeps
             // the full int.
             switch (etpe)
             {
                 case EQFragType.EQ_QV:
-                    m_eqEdit[nITag].eq_qfactorindex = (byte)fvalue;
+                    m_eqEdit[itg].eq_qfactorindex = (byte)fvalue;
                     break;
                 case EQFragType.OtherType:
-                    m_eqEdit[nITag].eq_gainindex = (byte)fvalue;
+                    m_eqEdit[itg].eq_gainindex = (byte)fvalue;
                     break;
                 case EQFragType.EQ_Freq:
-                    m_eqEdit[nITag].eq_freqindex = (int)fvalue;
+                    m_eqEdit[itg].eq_freqindex = fvalue;
                     break;
                 default:
                     break;
             }
 
             if (onEQControlChangedEvent != null)
-                onEQControlChangedEvent(this, nITag);
+                onEQControlChangedEvent(this, itg);
         }
 
         private void flatBtn_Click(object sender, RoutedEventArgs e)
@@ -343,15 +342,15 @@ namespace D500._4
                     // The Q spinner of a shelf band (filter 1 or 2) stays locked, as
                     // updateGUI_withEqindex left it.
                     SpinnerControl spn = (SpinnerControl)c;
-                    ((UIElement)c).IsEnabled = (bool)(sts) && !(spn.fragType == EQFragType.EQ_QV && (m_eqEdit[spn.iTag].eq_Filterindex == 1 || m_eqEdit[spn.iTag].eq_Filterindex == 2));
+                    ((UIElement)c).IsEnabled = sts && !(spn.fragType == EQFragType.EQ_QV && (m_eqEdit[spn.iTag].eq_Filterindex == 1 || m_eqEdit[spn.iTag].eq_Filterindex == 2));
                 }
                 if (c.GetType() == typeof(CheckBox))
                 {
-                    ((UIElement)c).IsEnabled = (bool)(sts);
+                    ((UIElement)c).IsEnabled = sts;
                 }
                 if (c.GetType() == typeof(TComboBox))
                 {
-                    ((UIElement)c).IsEnabled = (bool)(sts);
+                    ((UIElement)c).IsEnabled = sts;
                 }
             }
 

@@ -192,7 +192,6 @@ namespace D500._4
         /// </summary>
         private void gainSpinnerChanged(object sender, int cvalue, EQFragType etype, int itg, EventArgs e)
         {
-            SpinnerControl spc = sender as SpinnerControl;
             D500_4Data.d500_4Data.CHInPutGain[itg] = cvalue;
             if (MainWindow.gCilent().isConnected())
                 D500_4Data.d500_4Data.sendCMD_gain(itg, InOutType.In);

@@ -55,8 +55,8 @@ namespace D500._4
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (inputTB.Text.ToString() != string.Empty)
-                win.setDevicName(inputTB.Text.ToString());
+            if (inputTB.Text != string.Empty)
+                win.setDevicName(inputTB.Text);
             win.devLabel.IsEnabled = true;
             win.device_name.IsEnabled = true;
         }

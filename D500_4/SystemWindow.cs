@@ -74,7 +74,6 @@ namespace D500._4
 
         void priority_Gain_onSpinValueClickChangeEvent(object sender, int cvalue, EQFragType etype, int itg, EventArgs e)
         {
-            SpinnerControl sc = sender as SpinnerControl;
             if (MainWindow.gCilent().isConnected())
             {
                 d500_4Data.sendCMD_PriorityGain(cvalue);//通用gain
@@ -344,7 +343,7 @@ namespace D500._4
         Task resetFactoryWait()
         {
             // Runs off the UI thread, so every control change goes through the Dispatcher.
-            return Task.Run((Action)(() =>
+            return Task.Run(() =>
             {
                 Thread.Sleep(100);
 
@@ -379,7 +378,7 @@ namespace D500._4
                     ResetFactory.Content = WPFLocalization.LocalizationManager.ResourceManager.GetString("ResetToFactorySetting");
                     ResetFactory.IsEnabled = true;
                 });
-            }));
+            });
 
         }
 

@@ -55,7 +55,6 @@ namespace MatrixUpdate
             LCommand cmdObj = new LCommand(arrayLength, FinalConst.CMD_MCU_READY_PROGRAM);
             cmdObj.ID_Machine = appID;
             cmdObj.Device_ID = deviceID;
-            byte[] buffer = new byte[arrayLength];
             byte[] data = new byte[4];
             // The segment count is split big-endian into two bytes, so it must stay below 65536;
             // 1000 gives 0x03, 0xE8.
@@ -65,7 +64,7 @@ namespace MatrixUpdate
             data[2] = 0x01;
             data[3] = 0x01;
 
-            buffer = cmdObj.getPackage_withDataArray(data);
+            byte[] buffer = cmdObj.getPackage_withDataArray(data);
             IPProces.printAryByte("command cmd byte:-- ", buffer);
             Sendbyte(buffer);
         }
@@ -79,8 +78,7 @@ namespace MatrixUpdate
                                                     FinalConst.TYPE_GET_DEVICEINFO);
             cmdObj.ID_Machine = 0;
             cmdObj.Device_ID = 0;
-            byte[] buffer = new byte[arrayLength];
-            buffer = cmdObj.getPackage_withoutDataArray();
+            byte[] buffer = cmdObj.getPackage_withoutDataArray();
             byte cc =buffer[0] ;
             // XOR of every byte except the last two, then the last byte is folded in; the result
             // goes into the second-to-last byte. This means the checksum covers everything but its
@@ -109,8 +107,7 @@ namespace MatrixUpdate
             LCommand cmdObj = new LCommand(arrayLength, FinalConst.CMD_MCU_IAP_Enter_IN_App);
             cmdObj.ID_Machine = appID;
             cmdObj.Device_ID = deviceID;
-            byte[] buffer = new byte[arrayLength];
-            buffer = cmdObj.getPackage_withoutDataArray();
+            byte[] buffer = cmdObj.getPackage_withoutDataArray();
             IPProces.printAryByte("command cmd byte:-- ", buffer);
             Debug.WriteLine("sendCMD_MCU_GotoRestED");
             Sendbyte(buffer);
@@ -123,14 +120,13 @@ namespace MatrixUpdate
             LCommand cmdObj = new LCommand(arrayLength, FinalConst.CMD_DSP_EnterUpdateBegin);
             cmdObj.ID_Machine = appID;
             cmdObj.Device_ID = deviceID;
-            byte[] buffer = new byte[arrayLength];
             byte[] data = new byte[2];
             // The count is split in base 100, not base 256, so the device reads it as hundreds and
             // remainder; 322 gives 3 and 22. Counts of 25600 or more overflow the first byte.
             data[0] = (byte)(totalSeg / 100);
             data[1] = (byte)(totalSeg % 100);
          
-            buffer = cmdObj.getPackage_withDataArray(data);
+            byte[] buffer = cmdObj.getPackage_withDataArray(data);
             IPProces.printAryByte("send cmd dsp goto reset command cmd byte:-- ", buffer);
             Sendbyte(buffer);
         }
@@ -149,11 +145,10 @@ namespace MatrixUpdate
             LCommand cmdObj = new LCommand(sendLen, FinalConst.CMD_DSP_DO_PROGRAM);
             cmdObj.ID_Machine = appID;
             cmdObj.Device_ID = deviceID;
-            byte[] sendData = new byte[sendLen];
 
             // The index goes to the packager together with the whole file, which picks the chunk
             // for that index.
-            sendData = cmdObj.getPackage_withDataArray(fileData, index);
+            byte[] sendData = cmdObj.getPackage_withDataArray(fileData, index);
 
             Sendbyte(sendData);
 
@@ -171,8 +166,7 @@ namespace MatrixUpdate
             LCommand cmdObj = new LCommand(sendLen, FinalConst.CMD_MCU_DO_PROGRAM);
             cmdObj.ID_Machine = appID;
             cmdObj.Device_ID = deviceID;
-            byte[] sendData = new byte[sendLen];
-            sendData = cmdObj.getPackage_withDataArray(fileData, index);
+            byte[] sendData = cmdObj.getPackage_withDataArray(fileData, index);
             IPProces.printAryByte("command cmd byte send firmwareUpdate-- ", sendData);
             Sendbyte(sendData);
 
@@ -185,7 +179,6 @@ namespace MatrixUpdate
             LCommand cmdObj = new LCommand(arrayLength, FinalConst.CMD_Read_DSPCode);
             cmdObj.ID_Machine = appID;
             cmdObj.Device_ID = deviceID;
-            byte[] buffer = new byte[arrayLength];
 
             byte[] data = new byte[2];
             // Fixed data 0x03, 0x16 is 790 in base 256 or 322 in base 100; 322 matches
@@ -193,7 +186,7 @@ namespace MatrixUpdate
             data[0] = 0x03;
             data[1] = 0x16;
 
-            buffer = cmdObj.getPackage_withDataArray(data);
+            byte[] buffer = cmdObj.getPackage_withDataArray(data);
             IPProces.printAryByte("command cmd byte:-- ", buffer);
             Sendbyte(buffer);
         }
@@ -206,9 +199,8 @@ namespace MatrixUpdate
             LCommand cmdObj = new LCommand(arrayLength, FinalConst.CMD_MemoryExport);
             cmdObj.ID_Machine = appID;
             cmdObj.Device_ID = deviceID;
-            byte[] buffer = new byte[arrayLength];
 
-            buffer = cmdObj.getPackage_withoutDataArray();
+            byte[] buffer = cmdObj.getPackage_withoutDataArray();
 
             IPProces.printAryByte("memory export to file command cmd byte:-- ", buffer);
             Sendbyte(buffer);
@@ -224,8 +216,7 @@ namespace MatrixUpdate
             LCommand cmdObj = new LCommand(len, FinalConst.CMD_MemoryImport);
             cmdObj.ID_Machine = appID;
             cmdObj.Device_ID = deviceID;
-            byte[] buffer = new byte[len];
-            buffer = cmdObj.getPackage_withDataMemory(rData);
+            byte[] buffer = cmdObj.getPackage_withDataMemory(rData);
             Sendbyte(buffer);
         }
 

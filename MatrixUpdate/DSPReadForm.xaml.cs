@@ -27,9 +27,7 @@ namespace MatrixUpdate
         {
             if (e.Message == FinalConst.USER_MSG_DSP_FirmwareRead)
             {
-                COPYDATASTRUCT my_cds = new COPYDATASTRUCT();
-                System.Type t = my_cds.GetType();
-                my_cds = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(e.lParam, t);
+                COPYDATASTRUCT my_cds = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(e.lParam, typeof(COPYDATASTRUCT));
                 switch (my_cds.preWph)
                 {
 
@@ -86,7 +84,7 @@ namespace MatrixUpdate
         int MaxIndex = (int)pbar.Maximum;
         // The index is zero-based, hence +1: index 160 of 322 gives 161/322, which is 50%. The
         // result is truncated, not rounded.
-        double per = (double)(index + 1) / (double)MaxIndex;
+        double per = (double)(index + 1) / MaxIndex;
         int percent = (int)(per * 100);
 
         rdspLb.Content = string.Format("{0}%", percent);
