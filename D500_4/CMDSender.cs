@@ -710,7 +710,7 @@ namespace D500._4
         /// <param name="lcmd"></param>
         public static void sendMSG_note_ChangeDevName(int hcmd,int lcmd)
         {
-            sendMsgWithoutData(Final.CGNewDevNameGUIClass, 1282, hcmd, lcmd);
+            sendMsgWithoutData(Final.CGNewDevNameGUIClass, MainWindow.MSG_PresetName, hcmd, lcmd);
         }
         #endregion
     }

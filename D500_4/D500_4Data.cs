@@ -136,7 +136,7 @@ namespace D500._4
             }
             for (int i = 0; i < CHANELNUM; i++)
             {
-                m_ChanelEdit[i] = new CHEdit(10);
+                m_ChanelEdit[i] = new CHEdit(FFTConstaint.CEQ_MAX);
             }
             for (int i = 0; i < CHANELNUM; i++)
             {
@@ -297,8 +297,7 @@ namespace D500._4
         /// </summary>
         public void setUser_EQFlat(int chindex)
         {
-            int eqCount = 10;
-            for (byte i = 0; i < eqCount; i++)
+            for (byte i = 0; i < FFTConstaint.CEQ_MAX; i++)
             {
                 m_ChanelEdit[chindex].m_eqEdit[i].eq_byPass = 0;
                 m_ChanelEdit[chindex].m_eqEdit[i].eq_Filterindex = 0;
@@ -564,7 +563,7 @@ namespace D500._4
         {
             int chindex = data[location++];
             int eqindex = data[location++];
-            if (chindex >= m_ChanelEdit.Length || eqindex >= 10)
+            if (chindex >= m_ChanelEdit.Length || eqindex >= FFTConstaint.CEQ_MAX)
                 return;
             eq_index = eqindex;
             m_ChanelEdit[chindex].m_eqEdit[eq_index].eq_Filterindex = (byte)(data[location++] - 1);
@@ -890,22 +889,22 @@ namespace D500._4
             {
                 data[index++] = (byte)EFFOutPutGain[i];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 data[index++] = m_ChanelEdit[i].chMute;
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 data[index++] = (byte)(m_ChanelEdit[i].delayTime / 100);
                 data[index++] = (byte)(m_ChanelEdit[i].delayTime % 100);
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 data[index++] = m_ChanelEdit[i].invert;
             }
             // Only the eight EQ bands of each channel go here (4×8×6 = 192 bytes); slots 8 and 9
             // travel in the crossover block.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 for (int j = 0; j < 8; j++)
                 {
@@ -917,14 +916,14 @@ namespace D500._4
                     data[index++] = m_ChanelEdit[i].m_eqEdit[j].eq_byPass;
                 }
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 data[index++] = m_ChanelEdit[i].eqAll_bypas;
                 Debug.WriteLine("===####%%%$$$%%%====" + "m_ChanelEdit[ch].eqAll_bypas" + m_ChanelEdit[i].eqAll_bypas);
             }
             // Slot 9 comes before slot 8, each as filter (non-zero +3), frequency hi/lo and
             // bypass.
-            for (int i = 0; i < 4; i++)//通道
+            for (int i = 0; i < CHANELNUM; i++)//通道
             {
                 data[index++] = m_ChanelEdit[i].m_eqEdit[9].eq_Filterindex == 0 ? (byte)0 : (byte)(m_ChanelEdit[i].m_eqEdit[9].eq_Filterindex + 3);
                 data[index++] = (byte)(m_ChanelEdit[i].m_eqEdit[9].eq_freqindex / 100);
@@ -935,7 +934,7 @@ namespace D500._4
                 data[index++] = (byte)(m_ChanelEdit[i].m_eqEdit[8].eq_freqindex % 100);
                 data[index++] = m_ChanelEdit[i].m_eqEdit[8].eq_byPass;
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 data[index++] = m_ChanelEdit[i].dynLimitData.limit_threshold;
                 data[index++] = m_ChanelEdit[i].dynLimitData.limit_ratio;
@@ -1002,11 +1001,11 @@ namespace D500._4
             {
                 EFFOutPutGain[i] = data[index++];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 m_ChanelEdit[i].chMute = data[index++];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 Debug.WriteLine("===data[" + index + "]===" + data[index]);
                 int Temp = index + 1;
@@ -1015,11 +1014,11 @@ namespace D500._4
                 m_ChanelEdit[i].delayTime = data[index++] * 100 + data[index++];
                 Debug.WriteLine("=======delayTime = " + m_ChanelEdit[i].delayTime);
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 m_ChanelEdit[i].invert = data[index++];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
 
                 for (int j = 0; j < 8; j++)//一个通道 8个均衡器
@@ -1036,13 +1035,13 @@ namespace D500._4
                 }
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 m_ChanelEdit[i].eqAll_bypas = data[index++];
                 Debug.WriteLine("+++###$$$$$****** " + "m_ChanelEdit[i].eqAll_bypas" + m_ChanelEdit[i].eqAll_bypas);
             }
 
-            for (int i = 0; i < 4; i++)//通道
+            for (int i = 0; i < CHANELNUM; i++)//通道
             {
                 m_ChanelEdit[i].m_eqEdit[9].eq_Filterindex = data[index++] == 0 ? (byte)0 : (byte)(data[index - 1] - 3);
                 m_ChanelEdit[i].m_eqEdit[9].eq_freqindex = data[index++] * 100 + data[index++];
@@ -1051,7 +1050,7 @@ namespace D500._4
                 m_ChanelEdit[i].m_eqEdit[8].eq_freqindex = data[index++] * 100 + data[index++];
                 m_ChanelEdit[i].m_eqEdit[8].eq_byPass = data[index++];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 m_ChanelEdit[i].dynLimitData.limit_threshold = data[index++];
                 m_ChanelEdit[i].dynLimitData.limit_ratio = data[index++];

@@ -60,7 +60,7 @@ namespace D500._4
         {
             if (!fftControl.isSupportMutiLine)
             {
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < FFTConstaint.CEQ_MAX; i++)
                 {
                     // A whole-channel bypass overrides each band's own bypass flag, so all ten
                     // bands are drawn flat.
@@ -90,7 +90,7 @@ namespace D500._4
             // loaded together for one chart.
             if (!fftControl.isSupportMutiLine)
             {
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < FFTConstaint.CEQ_MAX; i++)
                 {
                     byte bypass = d500_4Data.m_ChanelEdit[0].m_eqEdit[i].eq_byPass;
                     if (bypass == 0)
@@ -101,7 +101,7 @@ namespace D500._4
             }
             else
             {
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < FFTConstaint.CEQ_MAX; i++)
                 {
                     byte bypass = d500_4Data.m_ChanelEdit[1].m_eqEdit[i].eq_byPass;
                     if (bypass == 0)
@@ -110,7 +110,7 @@ namespace D500._4
                         chanlDataGenerator.setEQParam(d500_4Data.paramOfFlatEQ(i, 1), i, fftControl);
                 }
 
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < FFTConstaint.CEQ_MAX; i++)
                 {
                     byte bypass = d500_4Data.m_ChanelEdit[2].m_eqEdit[i].eq_byPass;
                     if (bypass == 0)

@@ -102,7 +102,7 @@ namespace D500._4
         /// Slots 0 to 7 back the equaliser columns in eqGrid and slots 8 and 9 back the crossover
         /// controls spinFreq_8/9 and cbxeqType8/9.
         /// </summary>
-        public EQEdit[] m_eqEdit = new EQEdit[10];
+        public EQEdit[] m_eqEdit = new EQEdit[FFTConstaint.CEQ_MAX];
         public byte mEntireByPass = 0;
         /// <summary>
         /// Instantiate EQController class
@@ -119,8 +119,7 @@ namespace D500._4
         /// </summary>
         public void setEQFlat()
         {
-            int COUNT = 10;
-            for (Byte i = 0; i < COUNT; i++)
+            for (Byte i = 0; i < FFTConstaint.CEQ_MAX; i++)
             {
                 m_eqEdit[i].eq_byPass = 0;
                 m_eqEdit[i].eq_Filterindex = 0;
@@ -135,7 +134,7 @@ namespace D500._4
 
         public void refreshControl()
         {
-            for (int eqindex = 0; eqindex < 10; eqindex++)
+            for (int eqindex = 0; eqindex < FFTConstaint.CEQ_MAX; eqindex++)
             {
                 updateGUI_withEqindex(eqindex);
 
@@ -199,8 +198,8 @@ namespace D500._4
 
         void initializeParameter()
         {
-            if (m_eqEdit == null) m_eqEdit = new EQEdit[10];
-            for (int i = 0; i < 10; i++)
+            if (m_eqEdit == null) m_eqEdit = new EQEdit[FFTConstaint.CEQ_MAX];
+            for (int i = 0; i < FFTConstaint.CEQ_MAX; i++)
             {
                 m_eqEdit[i] = new EQEdit();
             }

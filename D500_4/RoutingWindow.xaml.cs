@@ -239,7 +239,7 @@ namespace D500._4
                 // If the changed destination is the channel open in the main window, that window
                 // is told to refresh.
                 if (EndId == MainWindow.currentchindex)
-                    CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, 1281, 1, 0);
+                    CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, MainWindow.MSG_Update, 1, 0);
                 updateLine();
             }
             Debug.WriteLine("Connect1:" + StartId + " " + StartCom + " " + EndId + " " + EndCom);
@@ -269,7 +269,7 @@ namespace D500._4
             {
                 D500_4Data.d500_4Data.InPutIndex[StartId, EndId] = 0;
                 if (EndId == MainWindow.currentchindex)
-                    CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, 1281, 1, 0);
+                    CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, MainWindow.MSG_Update, 1, 0);
                 updateLine();
             }
 

@@ -240,7 +240,7 @@ namespace D500._4
                             }
                             // The same message code is sent after an offline factory reset once
                             // names are flagged.
-                            CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, 1281, 17);
+                            CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, MainWindow.MSG_Update, 17);
 
                         }
                     }
@@ -323,7 +323,7 @@ namespace D500._4
                     // Offline default reset flags presets only. Names are left as they are, unlike
                     // the factory reset.
                     Final.FlagPreset();
-                    CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, 1281, 15);
+                    CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, MainWindow.MSG_Update, 15);
                 }
             }
         }
@@ -407,8 +407,8 @@ namespace D500._4
                     Final.FlagPreset();
 
                     d500_4Data.flagName();
-                    CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, 1281, 15);
-                    CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, 1281, 17);
+                    CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, MainWindow.MSG_Update, 15);
+                    CMDSender.sendMsgWithoutData(Final.D500_4GUIClass, MainWindow.MSG_Update, 17);
                 }
 
             }

@@ -41,7 +41,7 @@ namespace MatrixUpdate
                     case FinalConst.MSG_DSP_ReadFinish:
                         // Forced to the bar maximum, because the last reading index shows
                         // (index+1)/322 and may never reach 100 on its own.
-                        pbar.Value = 322;
+                        pbar.Value = FinalConst.MAX_DSP_Package;
                         rdspLb.Content = "100%";
                         popupDialogForChoose();
                         break;

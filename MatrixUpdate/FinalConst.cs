@@ -97,8 +97,7 @@ namespace MatrixUpdate
         public const int SCAN_ALL_APID = 0xffff ;
         public const int CMD_Read_DSPCode = 0xf4 ;
         /// <summary>
-        /// Number of DSP read packets; it must match the progress bar Maximum and the constant in
-        /// DSPReadForm.
+        /// Number of DSP read packets; it must match the progress bar Maximum in DSPReadForm.xaml.
         /// </summary>
         public const int MAX_DSP_Package = 322;
         public const int  CMD_READY_STOP = 0xe0 ; // stop mcu to recieve
