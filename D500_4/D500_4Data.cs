@@ -430,15 +430,15 @@ namespace D500._4
 
 
         /// <summary>
-        /// Empties preset slot chindex: the name is blanked here and the device is sent the slot
+        /// Empties preset slot pindex: the name is blanked here and the device is sent the slot
         /// offset by 16, as SaveLoadWindow's delete does.
         /// </summary>
-        public void sendCMD_deletePreset(int chindex, InOutType io)
+        public void sendCMD_deletePreset(int pindex, InOutType io)
         {
             if (isReady)
             {
-                setPresetName(chindex, Final.Empty_Presets);
-                sendCMD_submitPresetName(chindex + 16);
+                setPresetName(pindex, Final.Empty_Presets);
+                sendCMD_submitPresetName(pindex + 16);
                 isReady = false;
             }
         }

@@ -15,7 +15,7 @@ using static D500._4.D500_4Data;
 namespace D500._4
 {
     /// <summary>
-    /// The start: the link to the device, the channel panel, and the windows of every other job.
+    /// The start: the link to the device, the channel panel, and the buttons that open every other window.
     /// Frames from the device reach this window through a MessageReceiver (UI thread), go through
     /// D500_4Data.iRead_frame and redraw the views of their command.
     /// </summary>
